@@ -37,7 +37,6 @@ namespace Common.IO
 
         private void Record(Stream pStream)
         {
-            mLength = 0;
             using (IncrementalHash hash = IncrementalHash.CreateHash(HashAlgorithmName.SHA256))
             {
                 Byte[] buffer = new Byte[81920];
