@@ -132,6 +132,12 @@ namespace Common.Threading
                 T work;
                 lock(mWorkQueue)
                 {
+                    // Clear may have emptied the queue after this run was scheduled.
+                    if (mWorkQueue.Count == 0)
+                    {
+                        mWorkPending = false;
+                        return;
+                    }
                     work = mWorkQueue.Dequeue();
                 }
 
@@ -185,13 +191,13 @@ namespace Common.Threading
 
         /// <summary>
         /// Drops waiting items. A callback already running finishes its current item or batch.
+        /// mWorkPending stays, so a run already scheduled or running is not joined by another.
         /// </summary>
         public void Clear()
         {
             lock (mWorkQueue)
             {
                 mWorkQueue.Clear();
-                mWorkPending = false;
             }
         }
 

@@ -115,6 +115,27 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void ClearKeepsOneScheduledRunAndItCopesWithAnEmptyQueue()
+        {
+            RecordingThreadPool pool = new RecordingThreadPool();
+            List<String> done = new List<String>();
+            QueuedAsyncWorkDispatcher<String> dispatcher = new QueuedAsyncWorkDispatcher<String>(done.Add, pool);
+
+            dispatcher.QueueWork("a");
+            dispatcher.Clear();
+            dispatcher.QueueWork("b");
+            Assert.Equal(1, pool.RunAll());
+
+            dispatcher.QueueWork("c");
+            dispatcher.Clear();
+            pool.RunAll();
+            dispatcher.QueueWork("d");
+            pool.RunAll();
+
+            Assert.Equal(new[] { "b", "d" }, done);
+        }
+
+        [Fact]
         public void SecuredDispatcherQueuesOnSecuredPool()
         {
             RecordingThreadPool pool = new RecordingThreadPool();
