@@ -136,7 +136,7 @@ namespace Common.Utility
         protected Delegate GenerateWrapperDelegate(T pDelegate)
         {
             Delegate del = pDelegate as Delegate;
-            ParameterInfo[] parms = del.Method.GetParameters();
+            ParameterInfo[] parms = typeof(T).GetMethod("Invoke").GetParameters();
             Type[] parameters = new Type[parms.Length];
             int pi = 0;
             foreach (ParameterInfo p in parms)

@@ -52,6 +52,16 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void HandlerTakingBaseParameterTypesDispatches()
+        {
+            List<Object> seen = new List<Object>();
+            Uri notice = new Uri("http://127.0.0.1/");
+            new SafeEventDispatcher<Action<Uri>>(new Action<Uri>(seen.Add)).Fire(notice);
+
+            Assert.Same(notice, Assert.Single(seen));
+        }
+
+        [Fact]
         public void NullEventDelegateDoesNothing()
         {
             new SafeEventDispatcher<Action<Int64>>(null, false).Fire(1);
