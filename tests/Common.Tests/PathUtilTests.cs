@@ -21,12 +21,15 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void NegativeDepthCreatesNothing()
+        public void DepthLimitCreatesNothingBeyondIt()
         {
             String root = Directory.CreateTempSubdirectory().FullName;
+            String file = Path.Combine(root, "a", "b", "file.txt");
 
             Assert.Equal(0, PathUtil.EnsurePathExists(Path.Combine(root, "a", "file.txt"), -1));
+            Assert.Equal(0, PathUtil.EnsurePathExists(file, 0));
             Assert.False(Directory.Exists(Path.Combine(root, "a")));
+            Assert.Equal(2, PathUtil.EnsurePathExists(file, 1));
             Directory.Delete(root, true);
         }
     }

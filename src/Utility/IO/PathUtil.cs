@@ -36,8 +36,13 @@ namespace Common.Utility.IO
                 // Missing ancestors are counted first. For C:\a\b\file.txt with neither a nor b
                 // present, the result is 2.
                 result += EnsurePathExists(targetPath, lCreateDepth != null ? lCreateDepth - 1 : null);
-                Directory.CreateDirectory(targetPath);
-                result += 1;
+
+                // CreateDirectory would also make the ancestors that the depth limit left missing.
+                if (lCreateDepth == null || Directory.Exists(System.IO.Path.GetDirectoryName(targetPath)))
+                {
+                    Directory.CreateDirectory(targetPath);
+                    result += 1;
+                }
             }
 
             return result;
