@@ -128,6 +128,20 @@ namespace Common.Http
             catch (Exception ex)
             {
                 cLog.Error("WebRequestCallback() exception", ex);
+
+                // A failed EndGetContext armed no next accept, so arm it here while this listener
+                // is still the started one.
+                if (context == null && mIsStarted != 0 && result.AsyncState == mListener)
+                {
+                    try
+                    {
+                        mListener.BeginGetContext(new AsyncCallback(WebRequestCallback), mListener);
+                    }
+                    catch (Exception exAccept)
+                    {
+                        cLog.Error("WebRequestCallback() exception", exAccept);
+                    }
+                }
                 return;
             }
         }
