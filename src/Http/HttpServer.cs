@@ -38,9 +38,9 @@ namespace Common.Http
            }
 
            // A listener reused after a failed Start keeps the prefixes it already had.
-           foreach (String photoPath in pUrlBaseArr)
+           foreach (String urlBase in pUrlBaseArr)
            {
-               mListener.Prefixes.Add(photoPath);
+               mListener.Prefixes.Add(urlBase);
            }
 
             mRequestHandler = pRequestHandler;
@@ -53,13 +53,13 @@ namespace Common.Http
             if (cLog.IsInfoEnabled)
             {
                 String str = "";
-                foreach (String photoPath in pUrlBaseArr)
+                foreach (String urlBase in pUrlBaseArr)
                 {
                     if (str.Length > 0)
                     {
                         str += " ,";
                     }
-                    str = str + " \"" + photoPath + "\"";
+                    str = str + " \"" + urlBase + "\"";
                 }
                 cLog.Info("HttpListener started on URL prefix(es)" + str);
             }
