@@ -40,7 +40,7 @@ namespace Common.Utility
                 // Note: This is the only place where sWrapperDel is setup and it has to be protected.
                 lock (sWrapperDelLock)
                 {
-                    if ((sWrapperDel == null))
+                    if (sWrapperDel == null)
                     {
                         Interlocked.Exchange(ref sWrapperDel, GenerateWrapperDelegate(pEventDelegate));
                     }
@@ -88,7 +88,7 @@ namespace Common.Utility
                     }
 
                     // A parameterless T uses the non-generic Dispatch.
-                    mi = typeof(SafeEventDispatcher<T>).GetMethod("Dispatch", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null); ;
+                    mi = typeof(SafeEventDispatcher<T>).GetMethod("Dispatch", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
                     break;
                 }
             }
