@@ -210,11 +210,11 @@ namespace Common.Utility
         /// </summary>
         protected virtual void Dispatch()
         {
-            MulticastDelegate mDel = mEventDelegate as MulticastDelegate;
-            if (mDel != null)
+            MulticastDelegate multicastDelegate = mEventDelegate as MulticastDelegate;
+            if (multicastDelegate != null)
             {
                 MulticastEventDispatchException eventEx = null;
-                Delegate[] ds = mDel.GetInvocationList();
+                Delegate[] ds = multicastDelegate.GetInvocationList();
                 // The cast type must match the wrapper built for T's arity.
                 ParameterizedDelegate<Delegate> wrapper = sWrapperDel as ParameterizedDelegate<Delegate>;
 
@@ -239,11 +239,11 @@ namespace Common.Utility
 
         protected virtual void Dispatch<P1>(P1 pParm1)
         {
-            MulticastDelegate mDel = mEventDelegate as MulticastDelegate;
-            if (mDel != null)
+            MulticastDelegate multicastDelegate = mEventDelegate as MulticastDelegate;
+            if (multicastDelegate != null)
             {
                 MulticastEventDispatchException eventEx = null;
-                Delegate[] ds = mDel.GetInvocationList();
+                Delegate[] ds = multicastDelegate.GetInvocationList();
                 ParameterizedDelegate<Delegate, P1> wrapper = sWrapperDel as ParameterizedDelegate<Delegate, P1>;
 
                 foreach (Delegate del in ds)
@@ -267,11 +267,11 @@ namespace Common.Utility
 
         protected virtual void Dispatch<P1, P2>(P1 pParm1, P2 pParm2)
         {
-            MulticastDelegate mDel = mEventDelegate as MulticastDelegate;
-            if (mDel != null)
+            MulticastDelegate multicastDelegate = mEventDelegate as MulticastDelegate;
+            if (multicastDelegate != null)
             {
                 MulticastEventDispatchException eventEx = null;
-                Delegate[] ds = mDel.GetInvocationList();
+                Delegate[] ds = multicastDelegate.GetInvocationList();
                 ParameterizedDelegate<Delegate, P1, P2> wrapper = sWrapperDel as ParameterizedDelegate<Delegate, P1, P2>;
 
                 foreach (Delegate del in ds)
@@ -295,11 +295,11 @@ namespace Common.Utility
 
         protected virtual void Dispatch<P1, P2, P3>(P1 pParm1, P2 pParm2, P3 pParm3)
         {
-            MulticastDelegate mDel = mEventDelegate as MulticastDelegate;
-            if (mDel != null)
+            MulticastDelegate multicastDelegate = mEventDelegate as MulticastDelegate;
+            if (multicastDelegate != null)
             {
                 MulticastEventDispatchException eventEx = null;
-                Delegate[] ds = mDel.GetInvocationList();
+                Delegate[] ds = multicastDelegate.GetInvocationList();
                 ParameterizedDelegate<Delegate, P1, P2, P3> wrapper = sWrapperDel as ParameterizedDelegate<Delegate, P1, P2, P3>;
 
                 foreach (Delegate del in ds)
@@ -323,11 +323,11 @@ namespace Common.Utility
 
         protected virtual void Dispatch<P1, P2, P3, P4>(P1 pParm1, P2 pParm2, P3 pParm3, P4 pParm4)
         {
-            MulticastDelegate mDel = mEventDelegate as MulticastDelegate;
-            if (mDel != null)
+            MulticastDelegate multicastDelegate = mEventDelegate as MulticastDelegate;
+            if (multicastDelegate != null)
             {
                 MulticastEventDispatchException eventEx = null;
-                Delegate[] ds = mDel.GetInvocationList();
+                Delegate[] ds = multicastDelegate.GetInvocationList();
                 ParameterizedDelegate<Delegate, P1, P2, P3, P4> wrapper = sWrapperDel as ParameterizedDelegate<Delegate, P1, P2, P3, P4>;
 
                 foreach (Delegate del in ds)
@@ -351,11 +351,11 @@ namespace Common.Utility
 
         protected virtual void Dispatch<P1, P2, P3, P4, P5>(P1 pParm1, P2 pParm2, P3 pParm3, P4 pParm4, P5 pParm5)
         {
-            MulticastDelegate mDel = mEventDelegate as MulticastDelegate;
-            if (mDel != null)
+            MulticastDelegate multicastDelegate = mEventDelegate as MulticastDelegate;
+            if (multicastDelegate != null)
             {
                 MulticastEventDispatchException eventEx = null;
-                Delegate[] ds = mDel.GetInvocationList();
+                Delegate[] ds = multicastDelegate.GetInvocationList();
                 ParameterizedDelegate<Delegate, P1, P2, P3, P4, P5> wrapper = sWrapperDel as ParameterizedDelegate<Delegate, P1, P2, P3, P4, P5>;
 
                 foreach (Delegate del in ds)
